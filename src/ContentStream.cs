@@ -1,0 +1,32 @@
+using System;
+using System.Windows.Forms;
+using Polenter.Serialization;
+
+namespace twitchtv_channel_watcher
+{
+	public static class ContentStream<T> where T : class
+	{
+		/// <summary>
+		/// binary picks the binary format of SharpSerializer instead of XML. The same flag must be
+		/// used for Read.
+		/// </summary>
+		public static void Write(T obj, string filepath, bool binary)
+		{
+			SharpSerializer s = new SharpSerializer(binary);
+			s.Serialize(obj, filepath);
+		}
+		public static T Read(string filepath, bool biniary)
+		{
+			try
+			{
+				SharpSerializer s = new SharpSerializer(biniary);
+				// Returns null when the file holds a type other than T.
+				return s.Deserialize(filepath) as T;
+			}
+			catch (Exception)
+			{
+				throw;
+			}
+		}
+	}
+}
