@@ -483,10 +483,14 @@ namespace twitchtv_channel_watcher
 
 		private void ChannelViewer_MouseHover(object sender, EventArgs e)
 		{
+			hovering = true;
+			Invalidate();
 		}
 
 		private void ChannelViewer_Leave(object sender, EventArgs e)
 		{
+			hovering = false;
+			Invalidate();
 		}
 	}
 }
