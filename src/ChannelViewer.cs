@@ -193,7 +193,7 @@ namespace twitchtv_channel_watcher
 		{
 			// The clientid setting is split on ':'. The text before it is the header name and the
 			// text after it is the header value.
-			pullprofilerequest = (HttpWebRequest)WebRequest.Create(String.Format("https://api.twitch.tv/kraken/users/{0}", data.channelname));
+			pullprofilerequest = (HttpWebRequest)WebRequest.Create(String.Format("{0}users/{1}", Properties.Settings.Default.apiurl, data.channelname));
 			pullprofilerequest.Accept = Globals.credentials.items["twitchapiversion"];
 			pullprofilerequest.Headers.Add(Globals.credentials.items["clientid"].Split(':').First(), Globals.credentials.items["clientid"].Split(':').Last());
 			pullprofilerequest.Timeout = 20 * 1000;
@@ -295,7 +295,7 @@ namespace twitchtv_channel_watcher
 		}
 		void pullchanneloperation()
 		{
-			pullchannelrequest = (HttpWebRequest)WebRequest.Create(String.Format("https://api.twitch.tv/kraken/streams/{0}", data.channelname));
+			pullchannelrequest = (HttpWebRequest)WebRequest.Create(String.Format("{0}streams/{1}", Properties.Settings.Default.apiurl, data.channelname));
 			pullchannelrequest.Accept = Globals.credentials.items["twitchapiversion"];
 			pullchannelrequest.Headers.Add(Globals.credentials.items["clientid"].Split(':').First(), Globals.credentials.items["clientid"].Split(':').Last());
 			pullchannelrequest.Timeout = 20 * 1000;

@@ -22,5 +22,12 @@ namespace twitchtv_channel_watcher.Properties
 		{
 			get { return ((string)(this["quality"])); }
 		}
+
+		[global::System.Configuration.ApplicationScopedSettingAttribute()]
+		[global::System.Configuration.DefaultSettingValueAttribute("https://api.twitch.tv/kraken/")]
+		public string apiurl
+		{
+			get { return ((string)(this["apiurl"])); }
+		}
 	}
 }
