@@ -28,6 +28,7 @@ namespace twitchtv_channel_watcher
 			this.watch.Tick += new EventHandler(this.watch_Tick);
 			this.BackColor = Color.White;
 			this.ClientSize = new Size(300, 150);
+			this.ControlBox = false;
 			this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
 			this.Name = "Notification";
 			this.ShowInTaskbar = false;
