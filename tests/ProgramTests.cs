@@ -12,6 +12,11 @@ using Xunit;
 
 public class ProgramTests
 {
+	public ProgramTests()
+	{
+		TwitchApiStandIn.Channels("{}");
+	}
+
 	/// <summary>
 	/// Points the application data folder (under Mono, XDG_CONFIG_HOME) at a new empty folder and
 	/// returns the program's cache folder in it.
