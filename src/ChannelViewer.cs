@@ -135,8 +135,10 @@ namespace twitchtv_channel_watcher
 				}
 				else
 				{
-					if (realtimepreview != null)
-						e.Graphics.DrawImage(realtimepreview, new Rectangle(10, 10, Width - 10, Height - 10));
+					// The poll thread disposes the preview under the same lock.
+					lock (this)
+						if (realtimepreview != null)
+							e.Graphics.DrawImage(realtimepreview, new Rectangle(10, 10, Width - 10, Height - 10));
 					using (SolidBrush backtext = new SolidBrush(Color.White))
 					{
 						e.Graphics.FillRectangle(backtext, new Rectangle(0, 0, Width, 26));
@@ -219,32 +221,38 @@ namespace twitchtv_channel_watcher
 								this.Visible = false;
 								Application.Exit();
 							}
-							string imageurl = resultdata["logo"].ToString();
-							if (pullprofileimagerequrest != null)
-								pullprofileimagerequrest.Abort();
-							pullprofileimagerequrest = (HttpWebRequest)WebRequest.Create(imageurl);
-							pullprofileimagerequrest.Accept = Globals.credentials.items["twitchapiversion"];
-							pullprofileimagerequrest.Headers.Add(Globals.credentials.items["clientid"].Split(':').First(), Globals.credentials.items["clientid"].Split(':').Last());
-							pullprofileimagerequrest.Timeout = 20 * 1000;
-							try
+							// A user without a profile picture has a null logo, and after the warning the
+							// logo may be missing: then nothing is downloaded and profileimage stays null.
+							if (resultdata.ContainsKey("logo") && resultdata["logo"] != null)
 							{
-								using (MemoryStream ms = new MemoryStream())
+								string imageurl = resultdata["logo"].ToString();
+								if (pullprofileimagerequrest != null)
+									pullprofileimagerequrest.Abort();
+								pullprofileimagerequrest = (HttpWebRequest)WebRequest.Create(imageurl);
+								pullprofileimagerequrest.Accept = Globals.credentials.items["twitchapiversion"];
+								pullprofileimagerequrest.Headers.Add(Globals.credentials.items["clientid"].Split(':').First(), Globals.credentials.items["clientid"].Split(':').Last());
+								pullprofileimagerequrest.Timeout = 20 * 1000;
+								try
 								{
-									pullprofileimagerequrest.GetResponse().GetResponseStream().CopyTo(ms);
-									data.profileimage = ms.ToArray();
+									using (MemoryStream ms = new MemoryStream())
+									{
+										using (WebResponse response = pullprofileimagerequrest.GetResponse())
+											response.GetResponseStream().CopyTo(ms);
+										data.profileimage = ms.ToArray();
+									}
+									using (MemoryStream ms = new MemoryStream(data.profileimage))
+									{
+										profileimage = Image.FromStream(ms);
+									}
 								}
-								using (MemoryStream ms = new MemoryStream(data.profileimage))
+								catch (WebException wex)
 								{
-									profileimage = Image.FromStream(ms);
-								}
-							}
-							catch (WebException wex)
-							{
 
-							}
-							catch (ArgumentException)
-							{
-								MessageBox.Show("error obtaining profile picture for " + data.channelname);
+								}
+								catch (ArgumentException)
+								{
+									MessageBox.Show("error obtaining profile picture for " + data.channelname);
+								}
 							}
 						}
 					}
@@ -307,7 +315,7 @@ namespace twitchtv_channel_watcher
 					string responseLine = tr.ReadLine();
 					// Square brackets are removed everywhere in the line, including inside string
 					// values.
-					responseLine = responseLine.Replace("[", ""); responseLine = responseLine.Replace("]", "");
+					responseLine = responseLine?.Replace("[", ""); responseLine = responseLine?.Replace("]", "");
 					if (responseLine != null)
 					{
 						if (responseLine.Length > 10)
@@ -334,11 +342,12 @@ namespace twitchtv_channel_watcher
 								viewers = "";
 								title = "";
 								screencapurl = "";
-								if (realtimepreview != null)
-								{
-									realtimepreview.Dispose();
-									realtimepreview = null;
-								}
+								lock (this)
+									if (realtimepreview != null)
+									{
+										realtimepreview.Dispose();
+										realtimepreview = null;
+									}
 								Invalidate();
 								// No notification on the first poll. Without this guard, every
 								// channel that is already online would beep at startup.
@@ -406,7 +415,8 @@ namespace twitchtv_channel_watcher
 									request.Timeout = 20 * 1000;
 									try
 									{
-										realtimepreview = Image.FromStream(request.GetResponse().GetResponseStream());
+										using (WebResponse response = request.GetResponse())
+											realtimepreview = Image.FromStream(response.GetResponseStream());
 									}
 									catch (WebException wex)
 									{
@@ -425,17 +435,20 @@ namespace twitchtv_channel_watcher
 							viewers = "";
 							title = "";
 							screencapurl = "";
-							if (realtimepreview != null)
-							{
-								realtimepreview.Dispose();
-								realtimepreview = null;
-							}
+							lock (this)
+								if (realtimepreview != null)
+								{
+									realtimepreview.Dispose();
+									realtimepreview = null;
+								}
 						}
 					}
 				}
 			}
 			catch (WebException wex)
 			{
+				// A failed poll keeps the last status and ends the check.
+				checking = false;
 			}
 			finally
 			{

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using twitchtv_channel_watcher;
 using twitchtv_channel_watcher.Properties;
@@ -19,10 +20,7 @@ static class TwitchApiStandIn
 
 	static TwitchApiStandIn()
 	{
-		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-		free.Start();
-		int port = ((IPEndPoint)free.LocalEndpoint).Port;
-		free.Stop();
+		int port = FreePort();
 		new Thread(() => TwitchApi.Program.Main(new[] { port.ToString(), channelsfile })) { IsBackground = true }.Start();
 		Settings.Default["apiurl"] = "http://127.0.0.1:" + port + "/kraken/";
 		Globals.credentials.items["twitchapiversion"] = "application/vnd.twitchtv.v5+json";
@@ -39,6 +37,15 @@ static class TwitchApiStandIn
 				Thread.Sleep(100);
 			}
 		}
+	}
+
+	public static int FreePort()
+	{
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		int port = ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		return port;
 	}
 
 	public static void Channels(string json)
@@ -139,5 +146,44 @@ public class TwitchApiTests
 
 		Assert.False(tile.online);
 		Assert.Empty(Directory.GetFiles(cache));
+	}
+
+	/// <summary>
+	/// Answers the tile's one request with a body the stand-in never gives, and runs the tile's
+	/// operation on the test's thread, so that an exception fails the test instead of ending the host.
+	/// </summary>
+	[Theory]
+	[InlineData("pullprofilepicutreoperation", @"{""name"": ""channel"", ""logo"": null}", false)]
+	[InlineData("pullprofilepicutreoperation", @"{""name"": ""channel""}", true)]
+	[InlineData("pullchanneloperation", "", false)]
+	public void AnAnswerWithoutALogoOrWithoutALineLeavesTheTileOfflineWithoutAPicture(string operation, string answer, bool warned)
+	{
+		string url = "http://127.0.0.1:" + TwitchApiStandIn.FreePort() + "/";
+		HttpListener listener = new HttpListener();
+		listener.Prefixes.Add(url);
+		listener.Start();
+		new Thread(() =>
+		{
+			HttpListenerResponse response = listener.GetContext().Response;
+			response.OutputStream.Write(Encoding.UTF8.GetBytes(answer), 0, Encoding.UTF8.GetByteCount(answer));
+			response.Close();
+		}) { IsBackground = true }.Start();
+		object standin = Settings.Default["apiurl"];
+		Settings.Default["apiurl"] = url + "kraken/";
+		Main.updatewarning = warned;
+		ProgramTests.NewCacheFolder();
+		ChannelViewer tile = new ChannelViewer { data = new TTVUserChannelData { channelname = "channel" } };
+		try
+		{
+			typeof(ChannelViewer).GetMethod(operation, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tile, null);
+		}
+		finally
+		{
+			Settings.Default["apiurl"] = standin;
+			Main.updatewarning = false;
+		}
+
+		Assert.False(tile.online);
+		Assert.Null(tile.profileimage);
 	}
 }
