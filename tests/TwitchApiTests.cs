@@ -165,7 +165,8 @@ public class TwitchApiTests
 		new Thread(() =>
 		{
 			HttpListenerResponse response = listener.GetContext().Response;
-			response.OutputStream.Write(Encoding.UTF8.GetBytes(answer), 0, Encoding.UTF8.GetByteCount(answer));
+			byte[] body = Encoding.UTF8.GetBytes(answer);
+			response.OutputStream.Write(body, 0, body.Length);
 			response.Close();
 		}) { IsBackground = true }.Start();
 		object standin = Settings.Default["apiurl"];
