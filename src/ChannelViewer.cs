@@ -38,7 +38,7 @@ namespace twitchtv_channel_watcher
 		private Thread pullprofilethread;
 		private HttpWebRequest pullchannelrequest;
 		private HttpWebRequest pullprofilerequest;
-		private HttpWebRequest pullprofileimagerequrest;
+		private HttpWebRequest pullprofileimagerequest;
 		public bool checking = false;
 		private bool firstrun = true;
 		#region User controls code
@@ -65,9 +65,9 @@ namespace twitchtv_channel_watcher
 			{
 				pullprofilerequest.Abort();
 			}
-			if (pullprofileimagerequrest != null)
+			if (pullprofileimagerequest != null)
 			{
-				pullprofileimagerequrest.Abort();
+				pullprofileimagerequest.Abort();
 			}
 		}
 		#endregion
@@ -186,12 +186,12 @@ namespace twitchtv_channel_watcher
 				}
 				// Only one profile download runs per tile. A running one is aborted before the new
 				// thread starts.
-				pullprofilethread = new Thread(new ThreadStart(pullprofilepicutreoperation));
+				pullprofilethread = new Thread(new ThreadStart(pullprofilepictureoperation));
 				pullprofilethread.Start();
 			}
 			Invalidate();
 		}
-		void pullprofilepicutreoperation()
+		void pullprofilepictureoperation()
 		{
 			// The clientid setting is split on ':'. The text before it is the header name and the
 			// text after it is the header value.
@@ -226,17 +226,17 @@ namespace twitchtv_channel_watcher
 							if (resultdata.ContainsKey("logo") && resultdata["logo"] != null)
 							{
 								string imageurl = resultdata["logo"].ToString();
-								if (pullprofileimagerequrest != null)
-									pullprofileimagerequrest.Abort();
-								pullprofileimagerequrest = (HttpWebRequest)WebRequest.Create(imageurl);
-								pullprofileimagerequrest.Accept = Globals.credentials.items["twitchapiversion"];
-								pullprofileimagerequrest.Headers.Add(Globals.credentials.items["clientid"].Split(':').First(), Globals.credentials.items["clientid"].Split(':').Last());
-								pullprofileimagerequrest.Timeout = 20 * 1000;
+								if (pullprofileimagerequest != null)
+									pullprofileimagerequest.Abort();
+								pullprofileimagerequest = (HttpWebRequest)WebRequest.Create(imageurl);
+								pullprofileimagerequest.Accept = Globals.credentials.items["twitchapiversion"];
+								pullprofileimagerequest.Headers.Add(Globals.credentials.items["clientid"].Split(':').First(), Globals.credentials.items["clientid"].Split(':').Last());
+								pullprofileimagerequest.Timeout = 20 * 1000;
 								try
 								{
 									using (MemoryStream ms = new MemoryStream())
 									{
-										using (WebResponse response = pullprofileimagerequrest.GetResponse())
+										using (WebResponse response = pullprofileimagerequest.GetResponse())
 											response.GetResponseStream().CopyTo(ms);
 										data.profileimage = ms.ToArray();
 									}
@@ -270,7 +270,7 @@ namespace twitchtv_channel_watcher
 			{
 				// Clearing the request fields stops the finalizer and the next pull from aborting
 				// a request that has already finished.
-				pullprofileimagerequrest = null;
+				pullprofileimagerequest = null;
 				pullprofilerequest = null;
 			}
 		}

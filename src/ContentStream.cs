@@ -15,11 +15,11 @@ namespace twitchtv_channel_watcher
 			SharpSerializer s = new SharpSerializer(binary);
 			s.Serialize(obj, filepath);
 		}
-		public static T Read(string filepath, bool biniary)
+		public static T Read(string filepath, bool binary)
 		{
 			try
 			{
-				SharpSerializer s = new SharpSerializer(biniary);
+				SharpSerializer s = new SharpSerializer(binary);
 				// Returns null when the file holds a type other than T.
 				return s.Deserialize(filepath) as T;
 			}

@@ -153,8 +153,8 @@ public class TwitchApiTests
 	/// operation on the test's thread, so that an exception fails the test instead of ending the host.
 	/// </summary>
 	[Theory]
-	[InlineData("pullprofilepicutreoperation", @"{""name"": ""channel"", ""logo"": null}", false)]
-	[InlineData("pullprofilepicutreoperation", @"{""name"": ""channel""}", true)]
+	[InlineData("pullprofilepictureoperation", @"{""name"": ""channel"", ""logo"": null}", false)]
+	[InlineData("pullprofilepictureoperation", @"{""name"": ""channel""}", true)]
 	[InlineData("pullchanneloperation", "", false)]
 	public void AnAnswerWithoutALogoOrWithoutALineLeavesTheTileOfflineWithoutAPicture(string operation, string answer, bool warned)
 	{
