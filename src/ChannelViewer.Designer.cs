@@ -3,9 +3,7 @@ namespace twitchtv_channel_watcher
 	using System;
 	using System.Windows.Forms;
     using System.Drawing;
-	using System.Net.Sockets;
 	using System.ComponentModel;
-	using Polenter.Serialization;
 
 	public partial class ChannelViewer
 	{

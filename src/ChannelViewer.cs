@@ -6,11 +6,9 @@ namespace twitchtv_channel_watcher
 	using System.Linq;
 	using System.Windows.Forms;
 	using System.Net;
-	using Polenter.Serialization;
 	using System.Threading;
 	using System.IO;
 	using Newtonsoft.Json;
-	using Newtonsoft.Json.Linq;
 
 	public partial class ChannelViewer : UserControl
 	{
@@ -245,7 +243,7 @@ namespace twitchtv_channel_watcher
 										profileimage = Image.FromStream(ms);
 									}
 								}
-								catch (WebException wex)
+								catch (WebException)
 								{
 
 								}
@@ -262,7 +260,7 @@ namespace twitchtv_channel_watcher
 					Invalidate();
 				}
 			}
-			catch (WebException wex)
+			catch (WebException)
 			{
 				
 			}
@@ -418,7 +416,7 @@ namespace twitchtv_channel_watcher
 										using (WebResponse response = request.GetResponse())
 											realtimepreview = Image.FromStream(response.GetResponseStream());
 									}
-									catch (WebException wex)
+									catch (WebException)
 									{
 									}
 									finally
@@ -445,7 +443,7 @@ namespace twitchtv_channel_watcher
 					}
 				}
 			}
-			catch (WebException wex)
+			catch (WebException)
 			{
 				// A failed poll keeps the last status and ends the check.
 				checking = false;

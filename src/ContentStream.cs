@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 using Polenter.Serialization;
 
 namespace twitchtv_channel_watcher
