@@ -182,6 +182,7 @@ public class TwitchApiTests
 		{
 			Settings.Default["apiurl"] = standin;
 			Main.updatewarning = false;
+			listener.Close();
 		}
 
 		Assert.False(tile.online);
